@@ -79,7 +79,7 @@ namespace SqlDataCache
 				System.Web.Caching.Cache.NoSlidingExpiration,
 				CacheItemPriority.High,onRemove);
 
-			// Set on every load and never cleared here, so after the first load it stays true.
+			// Set on every load; WebForm1 tells of the reload and clears it.
 			blnReflash=true;
 		}
 

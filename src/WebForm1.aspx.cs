@@ -28,8 +28,12 @@ namespace SqlDataCache
 				// Reloading here rather than waiting for a callback means the read that follows
 				// finds the entry, unless it is removed again in between.
 				Global.RefreshCache(null, null, (CacheItemRemovedReason)0);
-				// Shown only when this request loaded the data itself; a reload done by the
-				// removal callback still shows the cached message.
+			}
+			// Shown after any load of the data, this request's own, Session_Start's or the
+			// removal callback's; the flag is then cleared, so the next request shows the cache.
+			if(Global.blnReflash)
+			{
+				Global.blnReflash=false;
 				cacheStatus.Text = "缓存在时间：" 
 					+ System.DateTime.Now.ToString() + "刷新";
 			}
