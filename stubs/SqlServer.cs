@@ -107,9 +107,9 @@ class SqlServer
 	{
 		MemoryStream body = new MemoryStream();
 		byte[] header = new byte[8];
+		type = 0;
 		do
 		{
-			type = 0;
 			if (!Fill(stream, header))
 				return null;
 			type = header[0];
