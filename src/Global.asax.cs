@@ -59,6 +59,11 @@ namespace SqlDataCache
 		//缓存刷新函数
 		public static void RefreshCache(string key, object item, CacheItemRemovedReason reason)
 		{
+			// An insert over the entry removes it too, with reason Removed; the new entry then stands
+			// already, and loading again would replace it in turn, without end.
+			if(reason == CacheItemRemovedReason.Removed && HttpRuntime.Cache["sell"] != null)
+				return;
+
 			//建立一个新的DataSet对象
 			SqlDataAdapter thisAdapter = new SqlDataAdapter( strSQL, ConnStr );
 			DataSet dsContent = new DataSet();

@@ -21,12 +21,14 @@ namespace SqlDataCache
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			//获取缓存中的DataSet
+			DataSet dsContent;
 			//如果在缓存中没有此DataSet，则再次调用Global.RefreshCache函数，
 			//使缓存进入系统
-			if(Cache["sell"] == null)
+			while((dsContent = (DataSet)Cache["sell"]) == null)
 			{
-				// Reloading here rather than waiting for a callback means the read that follows
-				// finds the entry, unless it is removed again in between.
+				// Reloading here rather than waiting for a callback; the loop reads again, so the page
+				// holds the data even when the entry is removed again in between.
 				Global.RefreshCache(null, null, (CacheItemRemovedReason)0);
 			}
 			// Shown after any load of the data, this request's own, Session_Start's or the
@@ -39,9 +41,6 @@ namespace SqlDataCache
 			}
 			else
 				cacheStatus.Text = "DataSet来自于缓存";
-
-			//获取缓存中的DataSet
-			DataSet dsContent = (DataSet)Cache["sell"];
 
 			//绑定DataGrid1
 			DataGrid1.DataSource = dsContent.Tables["sell"].DefaultView;
